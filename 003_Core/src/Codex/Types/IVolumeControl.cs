@@ -1,0 +1,9 @@
+namespace Codex.Types
+{
+    public interface IVolumeControl
+    {
+        void IncrementVolume();
+        void DecrementVolume();
+        float GetVolumeLevel();
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework.Net;
+
+namespace Core.Types
+{
+    public interface IPacket
+    {
+        bool Write(PacketWriter wr);
+        bool Read(PacketReader rd);
+    }
+}

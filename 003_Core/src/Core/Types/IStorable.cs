@@ -1,0 +1,8 @@
+namespace Core.Types
+{
+    public interface IStorable
+    {
+        string Encode();
+        bool Decode(string str);
+    }
+}

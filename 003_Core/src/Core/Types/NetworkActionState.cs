@@ -1,0 +1,10 @@
+namespace Core.Types
+{
+    public enum NetworkActionState
+    {
+        Idle,
+        Create,
+        Join,
+        Find
+    }
+}
