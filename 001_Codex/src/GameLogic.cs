@@ -9,8 +9,6 @@ using System.Diagnostics;
 namespace Codex
 {
 	public delegate TimeSpan GetTimeSpanCallbackDelegate();
-	public delegate Tile.TileState GetTileStateDelegate(int index);
-	public delegate void SetDisplayNumberDelegate(int index, bool doFade, Color finalColor);
 	public class LevelEventArgs : LogicEventArgs
 	{
 		public bool Finished;
@@ -384,6 +382,8 @@ namespace Codex
 						negativeBeep.Play();
 						RestartLevel(null, null);
 						gameContext.State = GameState.NewLevelPause;
+					}else if(currentPlayer.IsTryingForGold && currentPlayer.MoveCounter > currentPlayer.CurrentLevel.BestMoves){
+						gameContext.State = GameState.GoldLevelFailed;
 					}else if(currentPlayer.CurrentLevel.BestMoves == currentPlayer.MoveCounter && !slamSoundPlayed){
 						slamSoundPlayed = true;
 						slamSound.Play();

@@ -9,21 +9,41 @@ namespace Core.Engine
     {
         public Logger(string file)
         {
+            logFile = File.Create(file);
+            textListener = new TextWriterTraceListener(logFile);
+            Trace.Listeners.Add(textListener);
         }
 
         private Stream logFile;
         private TextWriterTraceListener textListener;
+        private TimeSpan sinceFlush;
 
+        /// <summary>
+        /// Flushes the log about once a second.
+        /// </summary>
         public void Update(GameTime gameTime)
         {
+            sinceFlush += gameTime.ElapsedRealTime;
+            if (sinceFlush >= TimeSpan.FromSeconds(1))
+            {
+                sinceFlush = TimeSpan.Zero;
+                Flush();
+            }
         }
 
         public void Flush()
         {
+            textListener.Flush();
         }
 
+        /// <summary>
+        /// Flushes the log, stops listening to Trace and closes the file.
+        /// </summary>
         public void Dispose()
         {
+            Flush();
+            Trace.Listeners.Remove(textListener);
+            logFile.Close();
         }
     }
 }

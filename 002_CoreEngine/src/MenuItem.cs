@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Core.Engine
 {
-    public delegate void MenuItemSelected<T>(MenuItem<T> item);
+    public delegate void MenuItemSelected<T>(T data);
     public class MenuItem<T> : ObjectTextureInfo
     {
         public MenuItem(string name, Texture2D normalTexture, Texture2D highlightTexture,

@@ -3,6 +3,7 @@ namespace Core.Engine
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using Core.Types;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Media;
     
@@ -139,6 +140,10 @@ namespace Core.Engine
                 this.PlayAllFromLibrary = false;
                 this.CurrentPlayList--;
                 this.CurrentPlayList = this.CurrentPlayList < 0 ? this.currentLibrary.Playlists.Count - 1 : this.CurrentPlayList;
+                if (this.currentLibrary.Playlists[this.CurrentPlayList].Songs.Count > 0)
+                {
+                    MediaPlayer.Play(this.currentLibrary.Playlists[this.CurrentPlayList].Songs);
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 namespace Core.Engine
 {
     using System;
+    using System.Collections.Generic;
     using Microsoft.Xna.Framework.GamerServices;
     using Core.Types;
     using System.IO;
@@ -45,6 +46,74 @@ namespace Core.Engine
             using (StreamWriter sw = new StreamWriter(path))
             {
                 sw.WriteLine(settings.Encode());
+            }
+        }
+
+        /// <summary>
+        /// Reads a high score file, one score a line; lines that don't decode are skipped
+        /// </summary>
+        /// <param name="path">File path</param>
+        /// <param name="isLocal">Whether the scores read are local</param>
+        /// <param name="userHighscores">Scores by gamer, which the read scores are added to</param>
+        public static void ReadHighscoreFileFromStorageContainer(string path, bool isLocal, Dictionary<string, List<T>> userHighscores)
+        {
+            using (StreamReader sr = new StreamReader(path))
+            {
+                while (!sr.EndOfStream)
+                {
+                    T score = new T();
+                    if (!score.Decode(sr.ReadLine()))
+                    {
+                        continue;
+                    }
+
+                    score.IsLocal = isLocal;
+                    List<T> scores;
+                    if (!userHighscores.TryGetValue(score.Gamer, out scores))
+                    {
+                        scores = new List<T>();
+                        userHighscores.Add(score.Gamer, scores);
+                    }
+                    scores.Add(score);
+                }
+            }
+        }
+
+        /// <summary>
+        /// This method will save the scores, one a line
+        /// </summary>
+        /// <param name="path">File Path</param>
+        /// <param name="scores">Scores to save</param>
+        public static void SaveHighscoreRemoteToFile(string path, List<T> scores)
+        {
+            using (StreamWriter sw = new StreamWriter(path))
+            {
+                foreach (T score in scores)
+                {
+                    sw.WriteLine(score.Encode());
+                }
+            }
+        }
+
+        /// <summary>
+        /// This method will save the local scores of every gamer, one a line
+        /// </summary>
+        /// <param name="path">File Path</param>
+        /// <param name="userHighscores">Scores by gamer</param>
+        public static void SaveLocalHighscoreToFile(string path, Dictionary<string, List<T>> userHighscores)
+        {
+            using (StreamWriter sw = new StreamWriter(path))
+            {
+                foreach (List<T> scores in userHighscores.Values)
+                {
+                    foreach (T score in scores)
+                    {
+                        if (score.IsLocal)
+                        {
+                            sw.WriteLine(score.Encode());
+                        }
+                    }
+                }
             }
         }
 
