@@ -58,12 +58,13 @@ namespace Core.Engine
         /// </summary>
         public static void JoinCompleted(NetworkSessionContext<T> context, List<T> aggregate)
         {
+            //back to Find even when the join fails
+            context.NetworkActionState = NetworkActionState.Find;
             context.CurrentNetworkSession = NetworkSession.EndJoin(context.AsyncResult);
             NetworkGamer host = context.CurrentNetworkSession.Host;
             context.PreviousHostsDictionary[host.Gamertag] = true;
             context.ToSendDictionary[host] = new List<T>(aggregate);
             context.AsyncResult = null;
-            context.NetworkActionState = NetworkActionState.Find;
         }
 
         /// <summary>
@@ -71,9 +72,9 @@ namespace Core.Engine
         /// </summary>
         public static void CreateCompleted(NetworkSessionContext<T> context)
         {
+            context.NetworkActionState = NetworkActionState.Find;
             context.CurrentNetworkSession = NetworkSession.EndCreate(context.AsyncResult);
             context.AsyncResult = null;
-            context.NetworkActionState = NetworkActionState.Find;
         }
 
         /// <summary>

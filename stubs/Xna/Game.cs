@@ -152,6 +152,7 @@ namespace Microsoft.Xna.Framework
             exitRequested = false;
             Steps.Reset();
             Screen.Reset();
+            GamerServices.SignedInGamer.SignOutAll();
             ((IGraphicsDeviceManager)GraphicsDeviceManager).CreateDevice();
             Initialize();
 

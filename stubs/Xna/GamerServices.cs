@@ -60,6 +60,21 @@ namespace Microsoft.Xna.Framework.GamerServices
                 SignedIn(null, new SignedInEventArgs(gamer));
             }
         }
+
+        /// <summary>
+        /// A console starts with nobody signed in: Game.Run signs out whoever an earlier run signed in.
+        /// </summary>
+        internal static void SignOutAll()
+        {
+            foreach (SignedInGamer gamer in SignedInGamers.ToList())
+            {
+                SignedInGamers.Remove(gamer);
+                if (SignedOut != null)
+                {
+                    SignedOut(null, new SignedOutEventArgs(gamer));
+                }
+            }
+        }
     }
 
     public class SignedInGamerCollection : ReadOnlyCollection<SignedInGamer>
@@ -75,6 +90,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         internal void Add(SignedInGamer gamer)
         {
             Items.Add(gamer);
+        }
+
+        internal void Remove(SignedInGamer gamer)
+        {
+            Items.Remove(gamer);
         }
     }
 

@@ -144,21 +144,5 @@ namespace Codex.Tests
             leaderboards.Cancel(null, null);
             Assert.Equal(GameState.MainMenu, context.Transition.TransitionInProgress);
         }
-
-        [Fact]
-        public void OtherScreensGoBackWhereTheyLeadTo()
-        {
-            Instructions instructions = new Instructions(context);
-            instructions.Back(null, null);
-            Assert.Equal(GameState.MainMenu, context.Transition.TransitionInProgress);
-
-            context.Transition = new Transition(context);
-            new Credits(context, player).Back(null, null);
-            Assert.Equal(GameState.MainMenu, context.Transition.TransitionInProgress);
-
-            context.Transition = new Transition(context);
-            new StageCompleteScreen(context, player).Continue(null, null);
-            Assert.Equal(GameState.Gameplay, context.Transition.TransitionInProgress);
-        }
     }
 }

@@ -89,46 +89,50 @@ namespace Codex.Tests
             return cells.Aggregate(0UL, (bits, cell) => bits | 1UL << cell);
         }
 
-        // The fewest pushes from StartLayout (the held tile Plain) until no FinishLayout cell is Plain.
+        // A shortest list of pushes from StartLayout (the held tile Plain) until no FinishLayout cell is Plain.
         // As Marked tiles are never made or lost and the layouts have the same count, that one board is
         // the goal, with the held tile Plain; a push is undone by the opposite push of its line, so a
         // breadth-first search from both ends, a whole layer at a time, meets on a shortest way.
-        private static int FewestPushes(LevelInfo level)
+        internal static List<int[]> Solve(LevelInfo level)
         {
             List<int[]> pushes = Pushes(level);
-            Dictionary<ulong, int>[] seen = { new Dictionary<ulong, int>(), new Dictionary<ulong, int>() };
+            Dictionary<ulong, (ulong From, int[] Line, int Depth)>[] seen = { new(), new() };
             List<ulong>[] frontier = { new List<ulong> { Bits(level.StartLayout) }, new List<ulong> { Bits(level.FinishLayout) } };
-            seen[0][frontier[0][0]] = 0;
-            seen[1][frontier[1][0]] = 0;
-            if (frontier[0][0] == frontier[1][0])
-            {
-                return 0;
-            }
-            int[] depth = { 0, 0 };
-            while (frontier[0].Count > 0 && frontier[1].Count > 0)
+            seen[0][frontier[0][0]] = (0, null, 0);
+            seen[1][frontier[1][0]] = (0, null, 0);
+            List<ulong> meetings = seen[0].Keys.Where(seen[1].ContainsKey).ToList();
+            while (meetings.Count == 0)
             {
                 int side = frontier[0].Count <= frontier[1].Count ? 0 : 1;
-                depth[side]++;
                 List<ulong> next = new List<ulong>();
                 foreach (ulong board in frontier[side])
                 {
                     foreach (int[] line in pushes)
                     {
                         ulong pushed = Push(board, line);
-                        int other;
-                        if (seen[1 - side].TryGetValue(pushed, out other))
-                        {
-                            return depth[side] + other;
-                        }
-                        if (seen[side].TryAdd(pushed, depth[side]))
+                        if (seen[side].TryAdd(pushed, (board, line, seen[side][board].Depth + 1)))
                         {
                             next.Add(pushed);
+                            if (seen[1 - side].ContainsKey(pushed))
+                            {
+                                meetings.Add(pushed);
+                            }
                         }
                     }
                 }
                 frontier[side] = next;
             }
-            return -1;
+            ulong meeting = meetings.OrderBy(m => seen[0][m].Depth + seen[1][m].Depth).First();
+            List<int[]> way = new List<int[]>();
+            for (ulong board = meeting; seen[0][board].Line != null; board = seen[0][board].From)
+            {
+                way.Insert(0, seen[0][board].Line);
+            }
+            for (ulong board = meeting; seen[1][board].Line != null; board = seen[1][board].From)
+            {
+                way.Add(seen[1][board].Line.Reverse().ToArray());
+            }
+            return way;
         }
 
         [Fact]
@@ -155,7 +159,7 @@ namespace Codex.Tests
                 Assert.True(level.BestMoves >= 2, "level " + number);
                 Assert.True(level.AverageMoves > level.BestMoves, "level " + number);
                 Assert.True(level.MaximumMoves > level.AverageMoves, "level " + number);
-                Assert.Equal(level.BestMoves, FewestPushes(level));
+                Assert.Equal(level.BestMoves, Solve(level).Count);
                 stageBest[stage] += level.BestMoves / 5.0;
             }
             for (int stage = 2; stage <= 6; stage++)
