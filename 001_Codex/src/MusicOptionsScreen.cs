@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Media;
 using Core.Engine;
 using Core.Types;
 
@@ -164,7 +163,7 @@ namespace Codex
 			string playlist = "none";
 			if (music.CurrentLibrary != null)
 			{
-				library = MediaSource.GetAvailableMediaSources()[music.MusicLibrary.IndexOf(music.CurrentLibrary)].Name;
+				library = music.CurrentLibrary.MediaSource.Name;
 				if (music.CurrentPlayList < music.CurrentLibrary.Playlists.Count)
 				{
 					playlist = music.CurrentLibrary.Playlists[music.CurrentPlayList].Name;

@@ -19,7 +19,6 @@ namespace Microsoft.Xna.Framework
         public static Vector2 One { get { return new Vector2(1, 1); } }
 
         public float Length() { return (float)Math.Sqrt(X * X + Y * Y); }
-        public static float Distance(Vector2 value1, Vector2 value2) { return (value1 - value2).Length(); }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
@@ -55,8 +54,6 @@ namespace Microsoft.Xna.Framework
 
         public int Left { get { return X; } }
         public int Top { get { return Y; } }
-        public int Right { get { return X + Width; } }
-        public int Bottom { get { return Y + Height; } }
 
         public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
         public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
@@ -68,13 +65,9 @@ namespace Microsoft.Xna.Framework
 
     public static class MathHelper
     {
-        public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2);
-        public const float PiOver2 = (float)(Math.PI / 2);
-        public const float PiOver4 = (float)(Math.PI / 4);
 
         public static float Lerp(float value1, float value2, float amount) { return value1 + (value2 - value1) * amount; }
         public static float Clamp(float value, float min, float max) { return value > max ? max : (value < min ? min : value); }
-        public static float ToRadians(float degrees) { return degrees * (Pi / 180f); }
     }
 }

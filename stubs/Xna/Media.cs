@@ -1,6 +1,5 @@
 // Stand-in for the XNA Framework 3.1 (Microsoft.Xna.Framework.Media): a silent media player and the songs in the user's music folder.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -22,20 +21,10 @@ namespace Microsoft.Xna.Framework.Media
         public TimeSpan Duration { get; private set; }
     }
 
-    public sealed class SongCollection : IEnumerable<Song>
+    public sealed class SongCollection : ReadOnlyCollection<Song>
     {
-        private readonly List<Song> songs;
-
         internal SongCollection(IEnumerable<Song> songs)
-        {
-            this.songs = songs.ToList();
-        }
-
-        public int Count { get { return songs.Count; } }
-        public Song this[int index] { get { return songs[index]; } }
-
-        public IEnumerator<Song> GetEnumerator() { return songs.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+            : base(songs.ToList()) { }
     }
 
     public sealed class Playlist
@@ -50,20 +39,10 @@ namespace Microsoft.Xna.Framework.Media
         public SongCollection Songs { get; private set; }
     }
 
-    public sealed class PlaylistCollection : IEnumerable<Playlist>
+    public sealed class PlaylistCollection : ReadOnlyCollection<Playlist>
     {
-        private readonly List<Playlist> playlists;
-
         internal PlaylistCollection(IEnumerable<Playlist> playlists)
-        {
-            this.playlists = playlists.ToList();
-        }
-
-        public int Count { get { return playlists.Count; } }
-        public Playlist this[int index] { get { return playlists[index]; } }
-
-        public IEnumerator<Playlist> GetEnumerator() { return playlists.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+            : base(playlists.ToList()) { }
     }
 
     public sealed class MediaSource
@@ -89,6 +68,7 @@ namespace Microsoft.Xna.Framework.Media
 
         public MediaLibrary(MediaSource mediaSource)
         {
+            MediaSource = mediaSource;
             string folder = mediaSource.Folder;
             bool exists = !string.IsNullOrEmpty(folder) && Directory.Exists(folder);
             Songs = exists ? SongsIn(folder) : new SongCollection(new Song[0]);
@@ -98,6 +78,7 @@ namespace Microsoft.Xna.Framework.Media
                 : new Playlist[0]);
         }
 
+        public MediaSource MediaSource { get; private set; }
         public SongCollection Songs { get; private set; }
         public PlaylistCollection Playlists { get; private set; }
 
@@ -113,21 +94,17 @@ namespace Microsoft.Xna.Framework.Media
     public sealed class VisualizationData
     {
         private readonly float[] frequencies = new float[256];
-        private readonly float[] samples = new float[256];
 
         public VisualizationData()
         {
             Frequencies = new ReadOnlyCollection<float>(frequencies);
-            Samples = new ReadOnlyCollection<float>(samples);
         }
 
         public ReadOnlyCollection<float> Frequencies { get; private set; }
-        public ReadOnlyCollection<float> Samples { get; private set; }
 
         internal void Silence()
         {
             Array.Clear(frequencies, 0, frequencies.Length);
-            Array.Clear(samples, 0, samples.Length);
         }
     }
 
@@ -139,7 +116,6 @@ namespace Microsoft.Xna.Framework.Media
         internal MediaQueue() { }
 
         public int Count { get { return songs.Count; } }
-        public Song this[int index] { get { return songs[index]; } }
         public Song ActiveSong { get { return activeSongIndex < 0 ? null : songs[activeSongIndex]; } }
 
         public int ActiveSongIndex

@@ -24,14 +24,6 @@ namespace Microsoft.Xna.Framework.Net
         public PacketWriter()
             : base(new MemoryStream()) { }
 
-        public int Length { get { return (int)BaseStream.Length; } }
-
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
-        }
-
         internal byte[] TakeBytes()
         {
             Flush();
@@ -46,14 +38,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         public PacketReader()
             : base(new MemoryStream()) { }
-
-        public int Length { get { return (int)BaseStream.Length; } }
-
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
-        }
 
         internal void Fill(byte[] bytes)
         {
@@ -165,14 +149,10 @@ namespace Microsoft.Xna.Framework.Net
         {
             Hosted = hosted;
             HostGamertag = hosted.HostGamertag;
-            CurrentGamerCount = hosted.Sides.Count;
-            OpenPublicGamerSlots = hosted.MaxGamers - hosted.Sides.Count;
         }
 
         internal HostedSession Hosted { get; private set; }
         public string HostGamertag { get; private set; }
-        public int CurrentGamerCount { get; private set; }
-        public int OpenPublicGamerSlots { get; private set; }
     }
 
     public sealed class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>
