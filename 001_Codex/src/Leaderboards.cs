@@ -14,7 +14,7 @@ namespace Codex
 	{
 		#region Fields
 
-		private const int scoresPerPage = 10;
+		private const int ScoresPerPage = 10;
 
 		private Highscore[] scores;
 
@@ -88,7 +88,7 @@ namespace Codex
 		/// </summary>
 		public void PageDown(object sender, InputEventArgs eventArgs)
 		{
-			if ((page + 1) * scoresPerPage < count)
+			if ((page + 1) * ScoresPerPage < count)
 			{
 				page++;
 			}
@@ -126,7 +126,7 @@ namespace Codex
 			{
 				lines.Add("no scores yet");
 			}
-			for (int i = page * scoresPerPage; i < count && i < (page + 1) * scoresPerPage; i++)
+			for (int i = page * ScoresPerPage; i < count && i < (page + 1) * ScoresPerPage; i++)
 			{
 				lines.Add(string.Format("{0,3}. {1,-16} {2,10}  {3}", i + 1, scores[i].Gamer, scores[i].Score, scores[i].Message));
 			}

@@ -13,9 +13,9 @@ namespace Codex
 	{
 		#region Fields
 
-		private static readonly TimeSpan showTime = TimeSpan.FromSeconds(4);
+		private static readonly TimeSpan ShowTime = TimeSpan.FromSeconds(4);
 
-		private const float fadeSeconds = 1f;
+		private const float FadeSeconds = 1f;
 
 		private SpriteFont font;
 
@@ -60,7 +60,7 @@ namespace Codex
 		public void ActiveSongChanged(object sender, EventArgs e)
 		{
 			Text = "Now playing: " + MediaPlayer.Queue.ActiveSong.Name;
-			timeLeft = showTime;
+			timeLeft = ShowTime;
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace Codex
 				return;
 			}
 
-			byte alpha = (byte)(255 * MathHelper.Clamp((float)timeLeft.TotalSeconds / fadeSeconds, 0f, 1f));
+			byte alpha = (byte)(255 * MathHelper.Clamp((float)timeLeft.TotalSeconds / FadeSeconds, 0f, 1f));
 			gameContext.SpriteBatch.DrawString(font, Text, position - font.MeasureString(Text) / 2f, new Color(255, 255, 255, alpha));
 		}
 

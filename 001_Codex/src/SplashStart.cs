@@ -12,7 +12,7 @@ namespace Codex
 	{
 		#region Fields
 
-		private const string pressStartText = "Press Start";
+		private const string PressStartText = "Press Start";
 
 		private Vector2 pressStartPosition;
 
@@ -45,7 +45,7 @@ namespace Codex
 			gameContext.InputManager[GameState.Splash].OnStart += Start;
 			gameContext.InputManager[GameState.Splash].OnSelect += Start;
 
-			pressStartPosition = new Vector2(640, 600) - gameContext.Fonts["AvQest30"].MeasureString(pressStartText) / 2;
+			pressStartPosition = new Vector2(640, 600) - gameContext.Fonts["AvQest30"].MeasureString(PressStartText) / 2;
 		}
 
 		/// <summary>
@@ -65,7 +65,7 @@ namespace Codex
 		public override void Draw(GameTime gameTime)
 		{
 			base.Draw(gameTime);
-			gameContext.SpriteBatch.DrawString(gameContext.Fonts["AvQest30"], pressStartText, pressStartPosition, Color.White);
+			gameContext.SpriteBatch.DrawString(gameContext.Fonts["AvQest30"], PressStartText, pressStartPosition, Color.White);
 		}
 
 		#endregion

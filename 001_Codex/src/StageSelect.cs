@@ -15,9 +15,9 @@ namespace Codex
 	{
 		#region Fields
 
-		private const int stageCount = 6;
+		private const int StageCount = 6;
 
-		private const int puzzlesPerStage = 5;
+		private const int PuzzlesPerStage = 5;
 
 		private PlayerContext currentPlayer;
 
@@ -73,7 +73,7 @@ namespace Codex
 		/// </summary>
 		public void MoveLeft(object sender, InputEventArgs eventArgs)
 		{
-			TurnStage(stage == 1 ? stageCount : stage - 1);
+			TurnStage(stage == 1 ? StageCount : stage - 1);
 		}
 
 		/// <summary>
@@ -81,7 +81,7 @@ namespace Codex
 		/// </summary>
 		public void MoveRight(object sender, InputEventArgs eventArgs)
 		{
-			TurnStage(stage == stageCount ? 1 : stage + 1);
+			TurnStage(stage == StageCount ? 1 : stage + 1);
 		}
 
 		/// <summary>
@@ -89,8 +89,8 @@ namespace Codex
 		/// </summary>
 		public void MoveUp(object sender, InputEventArgs eventArgs)
 		{
-			puzzle = puzzle == puzzlesPerStage ? 1 : puzzle + 1;
-			texturedObjectList[2].Rotation = (puzzle - 1) * MathHelper.TwoPi / puzzlesPerStage;
+			puzzle = puzzle == PuzzlesPerStage ? 1 : puzzle + 1;
+			texturedObjectList[2].Rotation = (puzzle - 1) * MathHelper.TwoPi / PuzzlesPerStage;
 		}
 
 		/// <summary>
@@ -98,8 +98,8 @@ namespace Codex
 		/// </summary>
 		public void MoveDown(object sender, InputEventArgs eventArgs)
 		{
-			puzzle = puzzle == 1 ? puzzlesPerStage : puzzle - 1;
-			texturedObjectList[2].Rotation = (puzzle - 1) * MathHelper.TwoPi / puzzlesPerStage;
+			puzzle = puzzle == 1 ? PuzzlesPerStage : puzzle - 1;
+			texturedObjectList[2].Rotation = (puzzle - 1) * MathHelper.TwoPi / PuzzlesPerStage;
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace Codex
 		/// </summary>
 		public void Select(object sender, InputEventArgs eventArgs)
 		{
-			currentPlayer.CurrentPuzzle = (stage - 1) * puzzlesPerStage + puzzle;
+			currentPlayer.CurrentPuzzle = (stage - 1) * PuzzlesPerStage + puzzle;
 			gameContext.Transition.FadeTransition(GameState.NewGame);
 		}
 
@@ -127,7 +127,7 @@ namespace Codex
 				return;
 			}
 			stage = newStage;
-			texturedObjectList[1].Rotation = (stage - 1) * MathHelper.TwoPi / stageCount;
+			texturedObjectList[1].Rotation = (stage - 1) * MathHelper.TwoPi / StageCount;
 		}
 
 		/// <summary>

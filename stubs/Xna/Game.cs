@@ -12,7 +12,6 @@ namespace Microsoft.Xna.Framework
 
     public class GameTime
     {
-        public GameTime() { }
         public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
         {
             TotalRealTime = totalRealTime;
@@ -33,9 +32,7 @@ namespace Microsoft.Xna.Framework
 
     public interface IGraphicsDeviceManager
     {
-        bool BeginDraw();
         void CreateDevice();
-        void EndDraw();
     }
 
     public class GameComponent : IGameComponent, IDisposable
@@ -263,12 +260,5 @@ namespace Microsoft.Xna.Framework
         {
             GraphicsDevice = new GraphicsDevice(width, height);
         }
-
-        bool IGraphicsDeviceManager.BeginDraw()
-        {
-            return true;
-        }
-
-        void IGraphicsDeviceManager.EndDraw() { }
     }
 }

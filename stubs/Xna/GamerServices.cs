@@ -120,9 +120,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public class GuideAlreadyVisibleException : Exception
     {
-        public GuideAlreadyVisibleException() { }
-        public GuideAlreadyVisibleException(string message) : base(message) { }
-        public GuideAlreadyVisibleException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class GamerServicesComponent : GameComponent

@@ -13,7 +13,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SpriteEffects { None }
 
     [Serializable]
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public Color(byte r, byte g, byte b)
             : this(r, g, b, 255) { }
@@ -37,13 +37,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public static Color Gray { get { return new Color(128, 128, 128); } }
         public static Color DarkGray { get { return new Color(169, 169, 169); } }
         public static Color Yellow { get { return new Color(255, 255, 0); } }
-
-        public static bool operator ==(Color a, Color b) { return a.R == b.R && a.G == b.G && a.B == b.B && a.A == b.A; }
-        public static bool operator !=(Color a, Color b) { return !(a == b); }
-
-        public bool Equals(Color other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Color && this == (Color)obj; }
-        public override int GetHashCode() { return (R << 24) | (G << 16) | (B << 8) | A; }
     }
 
     [Serializable]
@@ -107,14 +100,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class SpriteBatch
     {
-        public SpriteBatch(GraphicsDevice graphicsDevice)
-        {
-            GraphicsDevice = graphicsDevice;
-        }
+        public SpriteBatch(GraphicsDevice graphicsDevice) { }
 
-        public GraphicsDevice GraphicsDevice { get; private set; }
-
-        public void Begin() { }
         public void Begin(SpriteBlendMode blendMode) { }
         public void End() { }
 

@@ -16,12 +16,8 @@ namespace Microsoft.Xna.Framework.Input
 
     public enum Keys
     {
-        None = 0, Back = 8, Tab = 9, Enter = 13, Pause = 19, Escape = 27, Space = 32,
-        PageUp = 33, PageDown = 34, End = 35, Home = 36, Left = 37, Up = 38, Right = 39, Down = 40, Insert = 45, Delete = 46,
-        D0 = 48, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        F1 = 112, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        LeftShift = 160, RightShift, LeftControl, RightControl, LeftAlt, RightAlt
+        Enter = 13, Escape = 27, Space = 32, Left = 37, Up = 38, Right = 39, Down = 40,
+        F = 70, M = 77, S = 83, F7 = 118, F8 = 119, F9 = 120, F10 = 121
     }
 
     public struct KeyboardState

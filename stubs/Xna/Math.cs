@@ -4,7 +4,7 @@ using System;
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float X;
         public float Y;
@@ -31,13 +31,12 @@ namespace Microsoft.Xna.Framework
         public static bool operator ==(Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 
-        public bool Equals(Vector2 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode(); }
     }
 
     [Serializable]
-    public struct Rectangle : IEquatable<Rectangle>
+    public struct Rectangle
     {
         public int X;
         public int Y;
@@ -54,13 +53,6 @@ namespace Microsoft.Xna.Framework
 
         public int Left { get { return X; } }
         public int Top { get { return Y; } }
-
-        public static bool operator ==(Rectangle a, Rectangle b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
-        public static bool operator !=(Rectangle a, Rectangle b) { return !(a == b); }
-
-        public bool Equals(Rectangle other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Rectangle && this == (Rectangle)obj; }
-        public override int GetHashCode() { return X ^ Y ^ Width ^ Height; }
     }
 
     public static class MathHelper

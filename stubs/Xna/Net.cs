@@ -76,11 +76,6 @@ namespace Microsoft.Xna.Framework.Net
 
         public bool IsDataAvailable { get { return received.Count > 0; } }
 
-        public void SendData(PacketWriter data, SendDataOptions options)
-        {
-            Session.Send(data.TakeBytes(), null);
-        }
-
         public void SendData(PacketWriter data, SendDataOptions options, NetworkGamer recipient)
         {
             Session.Send(data.TakeBytes(), recipient.Side);
@@ -135,12 +130,7 @@ namespace Microsoft.Xna.Framework.Net
 
     public class NetworkSessionEndedEventArgs : EventArgs
     {
-        public NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason)
-        {
-            EndReason = endReason;
-        }
-
-        public NetworkSessionEndReason EndReason { get; private set; }
+        public NetworkSessionEndedEventArgs(NetworkSessionEndReason endReason) { }
     }
 
     public sealed class AvailableNetworkSession
@@ -313,7 +303,7 @@ namespace Microsoft.Xna.Framework.Net
 
         internal void Send(byte[] bytes, NetworkSession recipient)
         {
-            foreach (NetworkSession side in hosted.Sides.Where(s => recipient == null ? s != this : s == recipient).ToList())
+            foreach (NetworkSession side in hosted.Sides.Where(s => s == recipient).ToList())
             {
                 NetworkSession target = side;
                 target.pending.Enqueue(() =>

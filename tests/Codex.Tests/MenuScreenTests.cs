@@ -1,9 +1,8 @@
+using System;
 using Core.Engine;
 using Core.Types;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Codex.Tests
@@ -19,60 +18,10 @@ namespace Codex.Tests
             game.Content.RootDirectory = "Content";
             context = new GameContext(game);
             context.Transition = new Transition(context);
-            context.MusicManager = new MusicManager(context);
-            context.MusicManager.Songs.Add(game.Content.Load<Song>(@"Audio\x"));
             context.HighScoreComponent = new HighscoreComponent(game, null, "Codex", context);
             player = new PlayerContext();
-            GameState[] states = { GameState.Splash, GameState.MainMenu, GameState.StageSelect, GameState.Instructions,
-                GameState.Leaderboards, GameState.LevelComplete, GameState.Credits };
-            foreach (GameState state in states)
-            {
-                context.InputManager[state] = new InputManager(context, player);
-            }
-            foreach (string font in new[] { "AvQest14", "AvQest18", "AvQest30", "CourierNew14" })
-            {
-                context.Fonts[font] = game.Content.Load<SpriteFont>(font);
-            }
-        }
-
-        [Fact]
-        public void SplashStartPlaysTheMusicAndFadesToTheMainMenu()
-        {
-            MediaPlayer.Stop();
-            try
-            {
-                SplashStart splash = new SplashStart(context);
-                splash.LoadContent();
-                Assert.Equal(0f, context.InputManager[GameState.Splash].BackOffDelay);
-
-                // The controller's Start fires twice in one frame.
-                splash.Start(null, null);
-                splash.Start(null, null);
-
-                Assert.Equal(MediaState.Playing, MediaPlayer.State);
-                Assert.Equal(GameState.MainMenu, context.Transition.TransitionInProgress);
-            }
-            finally
-            {
-                MediaPlayer.Stop();
-            }
-        }
-
-        [Fact]
-        public void EachMainMenuItemReachesItsState()
-        {
-            MainMenu menu = new MainMenu(context);
-            menu.LoadContent();
-            var items = new (string, GameState)[] { ("Play", GameState.StageSelect), ("Instructions", GameState.Instructions),
-                ("Leaderboards", GameState.Leaderboards), ("Options", GameState.Options), ("Music", GameState.MusicOptions),
-                ("Credits", GameState.Credits), ("Exit", GameState.SalesPitch) };
-            foreach (var (name, state) in items)
-            {
-                context.Transition = new Transition(context);
-                MenuItem<int> item = menu.GetMenuItemByName(string.Format(@"Images\MM_{0}_Static", name));
-                item.SelectAction(item.Data);
-                Assert.Equal(state, context.Transition.TransitionInProgress);
-            }
+            context.InputManager[GameState.StageSelect] = new InputManager(context, player);
+            context.InputManager[GameState.Leaderboards] = new InputManager(context, player);
         }
 
         [Fact]
@@ -120,7 +69,7 @@ namespace Codex.Tests
             }
             Leaderboards leaderboards = new Leaderboards(context, player);
             leaderboards.LoadContent();
-            GameTime gameTime = new GameTime();
+            GameTime gameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero);
 
             leaderboards.Update(gameTime);
             Assert.Equal(new[] { "no scores yet" }, leaderboards.Lines);

@@ -123,7 +123,7 @@ namespace Codex.Tests
                 Press(screen, screen.MoveLeft);
                 Assert.Equal("a1", MediaPlayer.Queue.ActiveSong.Name);
 
-                context.SpriteBatch.Begin();
+                context.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
                 songDisplayer.Draw(Frame(3));
                 Assert.Equal("Now playing: a1", songDisplayer.Text);
                 songDisplayer.Draw(Frame(2));
