@@ -677,8 +677,7 @@ namespace Core.Engine
                     //Y = Pause
                     if (inputArgs.GamePadState.Buttons.Y ==
                         ButtonState.Pressed &&
-                        this.gameContext.State != GameState.GlobalState &&
-                        this.gameContext.State != GameState.LogIn)
+                        this.gameContext.State == GameState.Playing)
                     {
                         currentPlayer.LastInput = gameTime.TotalGameTime;
 

@@ -71,7 +71,10 @@ namespace Core.Engine
             {
                 alpha = 1;
                 direction = -1;
-                gameContext.State = TransitionInProgress;
+                if (gameContext.State != GameState.DoGameExit)
+                {
+                    gameContext.State = TransitionInProgress;
+                }
             }
             else if (direction < 0 && alpha <= 0)
             {

@@ -232,6 +232,52 @@ namespace Codex.Tests
         }
 
         [Fact]
+        public void YInTheMainMenuLeavesItThere()
+        {
+            string output = Run(Steps("Y", "", "Space", "", ""));
+
+            Assert.DoesNotContain("Pause_Menu_OVERLAY", output);
+            After(output, "\"Select a Puzzle\"");
+        }
+
+        /// <summary>
+        /// Throws from Update while a fade is under way.
+        /// </summary>
+        private class ThrowingObject : BaseGameObject
+        {
+            public ThrowingObject(GameContext context)
+                : base(Vector2.Zero, context) { }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (gameContext.Transition.IsTransitioning)
+                {
+                    throw new InvalidOperationException("thrown during a fade");
+                }
+            }
+        }
+
+        [Fact]
+        public void AnExceptionDuringAFadeShowsTheCrashScreenAndExitsFifteenSecondsLater()
+        {
+            int steps = 0;
+            string output = Run(Menu, (context, player) =>
+            {
+                if (steps++ == 0)
+                {
+                    context.ObjectManagers[GameState.MainMenu].Add(new ThrowingObject(context));
+                    return new[] { "Space" };
+                }
+                return steps < 40 ? new[] { "" } : new string[0];
+            });
+
+            output = After(output, "\"You are special. If you get this screen again\"", "\"Codex will exit in 14 seconds.\"");
+            Assert.DoesNotContain("MAINMENU_BG", output);
+            After(output, "\"Codex will exit in 0 seconds.\"");
+            Assert.InRange(steps, 30, 35);
+        }
+
+        [Fact]
         public void SolvingPuzzleOneScoresAGoldMedalAndBeginsPuzzleTwo()
         {
             string output = Run(Steps("Space", "", "", "Space"), Solver((context, player) => player.CurrentLevel != null && player.CurrentLevel.Level == 2));
