@@ -1,4 +1,4 @@
-// Stand-in for the XNA Framework 3.1 (Microsoft.Xna.Framework.GamerServices): one local profile, a Guide that signs it in, trial mode and no purchases.
+// Stand-in for the XNA Framework 3.1 (Microsoft.Xna.Framework.GamerServices): one local profile, a Guide that shows for the step Guide and signs the profile in, trial mode and no purchases.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -62,7 +62,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// A console starts with nobody signed in: Game.Run signs out whoever an earlier run signed in.
+        /// A console starts with nobody signed in: Game.Run signs out whoever an earlier run signed in; the step SignOut signs the profile out.
         /// </summary>
         internal static void SignOutAll()
         {
@@ -132,7 +132,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         private static bool simulateTrialMode = true;
 
-        public static bool IsVisible { get { return false; } }
+        public static bool IsVisible { get { return Input.Steps.Guide; } }
         public static bool IsTrialMode { get { return simulateTrialMode; } }
 
         public static bool SimulateTrialMode

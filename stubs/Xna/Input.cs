@@ -139,6 +139,7 @@ namespace Microsoft.Xna.Framework.Input
         internal static KeyboardState Keyboard = new KeyboardState();
         internal static GamePadState GamePad = new GamePadState(0, true);
         internal static bool Snapshot;
+        internal static bool Guide;
 
         internal static void Reset()
         {
@@ -147,6 +148,7 @@ namespace Microsoft.Xna.Framework.Input
             Keyboard = new KeyboardState();
             GamePad = new GamePadState(0, true);
             Snapshot = false;
+            Guide = false;
         }
 
         /// <summary>
@@ -157,6 +159,7 @@ namespace Microsoft.Xna.Framework.Input
             List<Keys> keys = new List<Keys>();
             Buttons buttons = 0;
             Snapshot = false;
+            Guide = false;
             if (framesLeft == 0)
             {
                 string line = Console.In.ReadLine();
@@ -184,6 +187,14 @@ namespace Microsoft.Xna.Framework.Input
                     else if (string.Equals(word, "Snapshot", StringComparison.OrdinalIgnoreCase))
                     {
                         Snapshot = true;
+                    }
+                    else if (string.Equals(word, "Guide", StringComparison.OrdinalIgnoreCase))
+                    {
+                        Guide = true;
+                    }
+                    else if (string.Equals(word, "SignOut", StringComparison.OrdinalIgnoreCase))
+                    {
+                        GamerServices.SignedInGamer.SignOutAll();
                     }
                     else if (Enum.TryParse(word, true, out key) && Enum.IsDefined(typeof(Keys), key))
                     {

@@ -305,6 +305,25 @@ namespace Codex.Tests
         }
 
         [Fact]
+        public void TheGuideOpeningPausesThePuzzle()
+        {
+            string output = Run(Steps("Space", "", "", "Space", "", "", "", "Right", "Guide", ""));
+
+            After(output, "\"Moves 1 / 16\"", "Images\\Pause_Menu_OVERLAY");
+        }
+
+        [Fact]
+        public void SigningOutGoesBackToTheSplashAndSignsInAgain()
+        {
+            string output = Run(Steps("SignOut", "", "", "Start", "", ""));
+
+            output = After(output, "Images\\MM_Play_HiLite");
+            output = After(output, "Guide: " + Environment.UserName + " signed in");
+            output = After(output, "Images\\SPLASH_SCREEN", "\"Press Start\"");
+            After(output, "Images\\MM_Play_HiLite");
+        }
+
+        [Fact]
         public void PassingBestMovesOffersGoldRetryAndRunningOutOffersRetry()
         {
             string[] pushes = Enumerable.Repeat(new[] { "Right", "Left" }, 8).SelectMany(pair => pair).ToArray();
