@@ -274,6 +274,7 @@ namespace Codex.Tests
             output = After(output, "\"You are special. If you get this screen again\"", "\"Codex will exit in 14 seconds.\"");
             Assert.DoesNotContain("MAINMENU_BG", output);
             After(output, "\"Codex will exit in 0 seconds.\"");
+            // 15 seconds are 30 steps: the game ends itself, long before its 40 steps of input
             Assert.InRange(steps, 30, 35);
         }
 
