@@ -303,15 +303,14 @@ namespace Microsoft.Xna.Framework.Net
 
         internal void Send(byte[] bytes, NetworkSession recipient)
         {
-            foreach (NetworkSession side in hosted.Sides.Where(s => s == recipient).ToList())
+            if (hosted.Sides.Contains(recipient))
             {
-                NetworkSession target = side;
-                target.pending.Enqueue(() =>
+                recipient.pending.Enqueue(() =>
                 {
                     NetworkGamer sender;
-                    if (target.gamers.TryGetValue(this, out sender))
+                    if (recipient.gamers.TryGetValue(this, out sender))
                     {
-                        target.localGamers[0].Receive(sender, bytes);
+                        recipient.localGamers[0].Receive(sender, bytes);
                     }
                 });
             }
