@@ -182,6 +182,13 @@ namespace Core.Engine
 
            }
 
+           if (this.drawChildrenAfter >= this.texturedObjectList.Count) {
+               foreach (IGameObject obj in childList)
+               {
+                   obj.Draw(gameTime);
+               }
+           }
+
         }
 
         public static void MoveObjectY(BaseGameObject obj, Vector2 targetPos, float offset)
@@ -308,7 +315,7 @@ namespace Core.Engine
             this.OnMusicSourceToggle += new EventHandler<InputEventArgs>(MusicSourceToggle);
             this.OnMusicNext += new EventHandler<InputEventArgs>(MusicNext);
             this.OnMusicPrevious += new EventHandler<InputEventArgs>(MusicPrev);
-            this.OnMusicPause += new EventHandler<InputEventArgs>(MusicStop);
+            this.OnMusicPause += new EventHandler<InputEventArgs>(MusicPause);
             this.OnMusicPlay += new EventHandler<InputEventArgs>(MusicPlay);
 
             this.OnFullScreenToggle += new EventHandler<InputEventArgs>(InputManager_OnFullScreenToggle);
@@ -383,6 +390,18 @@ namespace Core.Engine
             }
         }
 
+        public void MusicPause(object sender, InputEventArgs eventArgs)
+        {
+            try
+            {
+                MediaPlayer.Pause();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine(String.Format("InputManager: MusicPause(): {0}", ex.Message));
+            }
+        }
+
         public void MusicPlay(object sender, InputEventArgs eventArgs)
         {
             try
@@ -415,6 +434,8 @@ namespace Core.Engine
 
                 if(state == MediaState.Playing)
                     MediaPlayer.Stop();
+                else
+                    this.gameContext.MusicManager.Play();
 
             }
             catch (Exception ex)
@@ -616,15 +637,6 @@ namespace Core.Engine
                     }
                 }
 
-                if (inputArgs.GamePadState.IsButtonDown(Buttons.Start))
-                {
-                    currentPlayer.LastInput = gameTime.TotalGameTime;
-                    if (this.OnStart != null)
-                    {
-                        this.OnStart(this, this.inputArgs);
-                    }
-
-                }
                 //Left Shoulder
                 if (inputArgs.GamePadState.Buttons.LeftShoulder ==
                         ButtonState.Pressed)

@@ -151,6 +151,10 @@ namespace Core.Engine
         /// </summary>
         public static void StopImmediately(NetworkSessionContext<T> context)
         {
+            if (context.AsyncResult != null && context.NetworkActionState != NetworkActionState.Find)
+            {//a create or join under way opens a session that has to be left too
+                context.CurrentNetworkSession = context.NetworkActionState == NetworkActionState.Create ? NetworkSession.EndCreate(context.AsyncResult) : NetworkSession.EndJoin(context.AsyncResult);
+            }
             if (context.CurrentNetworkSession != null)
             {
                 context.CurrentNetworkSession.Dispose();

@@ -33,6 +33,7 @@ namespace Core.Engine
      /// </summary>
         public ObjectTextureInfo(ObjectTextureInfo copy)
         {
+            DropShadow = copy.DropShadow;
             DropShadowOffset = copy.DropShadowOffset;
          
             Texture = copy.Texture;

@@ -107,8 +107,6 @@ namespace Microsoft.Xna.Framework.Input
             }
         }
 
-        public bool IsButtonDown(Buttons button) { return (buttons & button) == button; }
-
         private ButtonState Get(Buttons button) { return (buttons & button) != 0 ? ButtonState.Pressed : ButtonState.Released; }
     }
 

@@ -59,6 +59,41 @@ namespace Codex.Tests
             Assert.Equal(GameState.Options, context.State);
         }
 
+        private class Parent : BaseGameObject
+        {
+            public Parent(GameContext context, IGameObject child)
+                : base(Vector2.Zero, context)
+            {
+                childList.Add(child);
+            }
+        }
+
+        private class Child : BaseGameObject
+        {
+            public int Draws;
+
+            public Child(GameContext context)
+                : base(Vector2.Zero, context) { }
+
+            public override void Draw(GameTime gameTime)
+            {
+                Draws++;
+            }
+        }
+
+        [Fact]
+        public void ChildrenAreDrawnEvenWithoutTexturesToDrawThemAfter()
+        {
+            GameContext context = new GameContext(new Game());
+            Child child = new Child(context);
+            Parent parent = new Parent(context, child);
+            parent.LoadContent();
+
+            parent.Draw(Frame(0.05));
+
+            Assert.Equal(1, child.Draws);
+        }
+
         [Fact]
         public void SavedScoresReadBackAndAggregate()
         {

@@ -194,8 +194,19 @@ namespace Codex.Tests
         [Fact]
         public void StartSignsInAndOpensTheMainMenu()
         {
-            string output = Run(Menu);
+            int starts = -1;
+            string output = Run(new string[0], (context, player) =>
+            {
+                if (starts >= 0)
+                {
+                    return new string[0];
+                }
+                starts = 0;
+                context.InputManager[GameState.Splash].OnStart += (sender, e) => starts++;
+                return Menu;
+            });
 
+            Assert.Equal(1, starts);
             Assert.Contains("Guide: " + Environment.UserName + " signed in", output);
             After(output, "Images\\SPLASH_SCREEN", "\"Press Start\"");
             Assert.DoesNotContain("SPLASH_SCREEN", After(output, "Images\\MM_Play_HiLite", "Images\\MM_Exit_Static"));
@@ -284,7 +295,7 @@ namespace Codex.Tests
             string output = Run(Steps("Space", "", "", "Space"), Solver((context, player) => player.CurrentLevel != null && player.CurrentLevel.Level == 2));
 
             output = After(output, "\"Puzzle 1\"", "\"Moves 6 / 16\"");
-            output = After(output, "Images\\Bronze x2 Images\\Gold Images\\No_Medal x8");
+            output = After(output, "Images\\Bronze x2 Images\\Gold x2 Images\\No_Medal x8");
             Assert.DoesNotContain("\"0\"", After(output, "\"Puzzle 2\"", "\"Moves 0 / 16\""));
         }
 
