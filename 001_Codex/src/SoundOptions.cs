@@ -375,7 +375,6 @@ namespace Codex
 			position.X = xpos;
 
 			sliderGear[option].Position = position;
-			selectionMultiplier = 3;
 		}
 
 
@@ -406,7 +405,7 @@ namespace Codex
 				catch (Exception e)
 				{
 					Diagnostics.Trace.WriteLine(string.Format("SoundOptions Cancel():{0}", e.Message));
-					if (gameContext.HighScoreComponent.StorageContext == null)
+					if (gameContext.HighScoreComponent.StorageContext != null)
 					{
 						StorageUtil<Core.Types.Highscore>.SetStorageDevice(gameContext.HighScoreComponent.StorageContext);
 					}
@@ -418,12 +417,14 @@ namespace Codex
 		protected virtual void UpdateSliderPositionDecrement(object sender, InputEventArgs eventArgs)
 		{
 			selectedSpinDirection = -1f;
+			selectionMultiplier = 3;
 			volumeControl[currentSelection].DecrementVolume();
 		}
 
 		protected virtual void UpdateSliderPositionIncrement(object sender, InputEventArgs eventArgs)
 		{
 			selectedSpinDirection = 1f;
+			selectionMultiplier = 3;
 			volumeControl[currentSelection].IncrementVolume();
 		}
 
