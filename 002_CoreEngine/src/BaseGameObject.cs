@@ -378,18 +378,6 @@ namespace Core.Engine
             
         }
 
-        public void MusicStop(object sender, InputEventArgs eventArgs)
-        {
-            try
-            {
-                gameContext.MusicManager.Stop();
-            }
-            catch (Exception ex)
-            {
-                System.Diagnostics.Trace.WriteLine(String.Format("InputManager: MusicStop(): {0}", ex.Message));
-            }
-        }
-
         public void MusicPause(object sender, InputEventArgs eventArgs)
         {
             try

@@ -55,7 +55,7 @@ namespace Core.Types
                 When = new DateTime(long.Parse(toks[0]));
                 Gamer = toks[1];
                 Score = long.Parse(toks[2]);
-                //the message may hold the separator: it is all between the score and the numbers that end the line
+                // The message may hold the separator: it is all between the score and the numbers that end the line
                 int start = toks.Length - 1 - StageScores.Length - BestMoves.Length - PuzzleScore.Length;
                 Message = string.Join(";", toks, 3, start - 3);
 
