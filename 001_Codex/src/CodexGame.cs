@@ -51,39 +51,39 @@ namespace Codex
 
 			gameContext = new GameContext(this);
 			gameContext.Logger = logger;
-			gameContext.State = GameState.Splash;
-			gameContext.ObjectManagers.Add(GameState.Splash, new GameObjectManager(gameContext));
+			gameContext.State = GameState.SplashStart;
+			gameContext.ObjectManagers.Add(GameState.SplashStart, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.MainMenu, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.Leaderboards, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.Instructions, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.Options, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.StageSelect, new GameObjectManager(gameContext));
-			gameContext.ObjectManagers.Add(GameState.PlayLevel, new GameObjectManager(gameContext));
-			gameContext.ObjectManagers.Add(GameState.LevelComplete, new GameObjectManager(gameContext));
+			gameContext.ObjectManagers.Add(GameState.Play, new GameObjectManager(gameContext));
+			gameContext.ObjectManagers.Add(GameState.StageComplete, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.Pause, new GameObjectManager(gameContext));
-			gameContext.ObjectManagers.Add(GameState.PuzzleLevelFailed, new GameObjectManager(gameContext));
-			gameContext.ObjectManagers.Add(GameState.GoldLevelFailed, new GameObjectManager(gameContext));
+			gameContext.ObjectManagers.Add(GameState.Retry, new GameObjectManager(gameContext));
+			gameContext.ObjectManagers.Add(GameState.GoldRetry, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.Credits, new GameObjectManager(gameContext));
-			gameContext.ObjectManagers.Add(GameState.SalesPitch, new GameObjectManager(gameContext));
+			gameContext.ObjectManagers.Add(GameState.Quit, new GameObjectManager(gameContext));
 			gameContext.ObjectManagers.Add(GameState.MusicOptions, new GameObjectManager(gameContext));
             gameContext.MusicManager = new MusicManager(gameContext);
 
 			currentPlayer = new PlayerContext();
 
-			gameContext.InputManager.Add(GameState.Splash, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.SplashStart, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.MainMenu, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.Instructions, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.Leaderboards, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.Options, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.StageSelect, new InputManager(gameContext, currentPlayer));
-			gameContext.InputManager.Add(GameState.PlayLevel, new InputManager(gameContext, currentPlayer));
-			gameContext.InputManager.Add(GameState.LevelPaused, gameContext.InputManager[GameState.PlayLevel]);
-			gameContext.InputManager.Add(GameState.LevelComplete, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.Play, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.NewGame, gameContext.InputManager[GameState.Play]);
+			gameContext.InputManager.Add(GameState.StageComplete, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.Pause, new InputManager(gameContext, currentPlayer));
-			gameContext.InputManager.Add(GameState.PuzzleLevelFailed, new InputManager(gameContext, currentPlayer));
-			gameContext.InputManager.Add(GameState.GoldLevelFailed, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.Retry, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.GoldRetry, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.Credits, new InputManager(gameContext, currentPlayer));
-			gameContext.InputManager.Add(GameState.SalesPitch, new InputManager(gameContext, currentPlayer));
+			gameContext.InputManager.Add(GameState.Quit, new InputManager(gameContext, currentPlayer));
 			gameContext.InputManager.Add(GameState.MusicOptions, new InputManager(gameContext, currentPlayer));
 
             SignedInGamer.SignedIn += new EventHandler<SignedInEventArgs>(SignedInGamer_SignedIn);
@@ -146,7 +146,7 @@ namespace Codex
 			highscoreFacility.HighscoresChanged += gameLogic.HighscoresChanged;
 
 			SplashStart splashScreenStart = new SplashStart(gameContext);
-			gameContext.ObjectManagers[GameState.Splash].Add(splashScreenStart);
+			gameContext.ObjectManagers[GameState.SplashStart].Add(splashScreenStart);
 
 			MainMenu mainMenu = new MainMenu(gameContext);
 			gameContext.ObjectManagers[GameState.MainMenu].Add(mainMenu);
@@ -184,40 +184,40 @@ namespace Codex
 
 			PuzzleStat puzzleStat = new PuzzleStat(new Vector2(1100, 550), gameContext, currentPlayer);
 
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(new Background(gameContext));
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(gears);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(levelWheel);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(new Board(gameContext));
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(tileManager);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(levelKey);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(clock);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(gameLogic);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(playerScore);
-			gameContext.ObjectManagers[GameState.PlayLevel].Add(puzzleStat);
+			gameContext.ObjectManagers[GameState.Play].Add(new Background(gameContext));
+			gameContext.ObjectManagers[GameState.Play].Add(gears);
+			gameContext.ObjectManagers[GameState.Play].Add(levelWheel);
+			gameContext.ObjectManagers[GameState.Play].Add(new Board(gameContext));
+			gameContext.ObjectManagers[GameState.Play].Add(tileManager);
+			gameContext.ObjectManagers[GameState.Play].Add(levelKey);
+			gameContext.ObjectManagers[GameState.Play].Add(clock);
+			gameContext.ObjectManagers[GameState.Play].Add(gameLogic);
+			gameContext.ObjectManagers[GameState.Play].Add(playerScore);
+			gameContext.ObjectManagers[GameState.Play].Add(puzzleStat);
 
-			gameContext.ObjectManagers[GameState.LevelComplete].Add(new StageCompleteScreen(gameContext, currentPlayer));
+			gameContext.ObjectManagers[GameState.StageComplete].Add(new StageCompleteScreen(gameContext, currentPlayer));
 
-			gameContext.ObjectManagers[GameState.PuzzleLevelFailed].Add(new PuzzleRetry(new Vector2(665, 360), gameContext, currentPlayer));
-			gameContext.ObjectManagers[GameState.GoldLevelFailed].Add(new GoldRetry(new Vector2(665, 360), gameContext, currentPlayer));
+			gameContext.ObjectManagers[GameState.Retry].Add(new PuzzleRetry(new Vector2(665, 360), gameContext, currentPlayer));
+			gameContext.ObjectManagers[GameState.GoldRetry].Add(new GoldRetry(new Vector2(665, 360), gameContext, currentPlayer));
 
 			gameContext.ObjectManagers[GameState.Pause].Add(new PauseScreen(gameContext, currentPlayer));
             gameContext.ObjectManagers[GameState.MusicOptions].Add(new MusicOptionsScreen(new Vector2(640, 320), gameContext, currentPlayer));
 			gameContext.ObjectManagers[GameState.Credits].Add(new Credits(gameContext, currentPlayer));
-			gameContext.ObjectManagers[GameState.SalesPitch].Add(new SalesPitch(gameContext));
+			gameContext.ObjectManagers[GameState.Quit].Add(new SalesPitch(gameContext));
 
-			gameContext.ObjectManagers[GameState.Splash].Initialize();
+			gameContext.ObjectManagers[GameState.SplashStart].Initialize();
 			gameContext.ObjectManagers[GameState.MainMenu].Initialize();
 			gameContext.ObjectManagers[GameState.Leaderboards].Initialize();
 			gameContext.ObjectManagers[GameState.Instructions].Initialize();
 			gameContext.ObjectManagers[GameState.Options].Initialize();
 			gameContext.ObjectManagers[GameState.StageSelect].Initialize();
-			gameContext.ObjectManagers[GameState.PlayLevel].Initialize();
-			gameContext.ObjectManagers[GameState.LevelComplete].Initialize();
+			gameContext.ObjectManagers[GameState.Play].Initialize();
+			gameContext.ObjectManagers[GameState.StageComplete].Initialize();
 			gameContext.ObjectManagers[GameState.Pause].Initialize();
-			gameContext.ObjectManagers[GameState.PuzzleLevelFailed].Initialize();
-			gameContext.ObjectManagers[GameState.GoldLevelFailed].Initialize();
+			gameContext.ObjectManagers[GameState.Retry].Initialize();
+			gameContext.ObjectManagers[GameState.GoldRetry].Initialize();
 			gameContext.ObjectManagers[GameState.Credits].Initialize();
-			gameContext.ObjectManagers[GameState.SalesPitch].Initialize();
+			gameContext.ObjectManagers[GameState.Quit].Initialize();
 
 			base.Initialize();
 
@@ -316,24 +316,24 @@ namespace Codex
 
 				switch (gameContext.State)
 				{
-					case GameState.LevelPaused:
-						gameContext.InputManager[GameState.PlayLevel].Update(gameTime);
-						gameContext.ObjectManagers[GameState.PlayLevel].Update(gameTime);
+					case GameState.NewGame:
+						gameContext.InputManager[GameState.Play].Update(gameTime);
+						gameContext.ObjectManagers[GameState.Play].Update(gameTime);
 						break;
 
-					case GameState.SalesPitch:
+					case GameState.Quit:
 						if (!Guide.IsTrialMode)
 						{
 							Exit();
 						}
 						else
 						{
-							gameContext.InputManager[GameState.SalesPitch].Update(gameTime);
-							gameContext.ObjectManagers[GameState.SalesPitch].Update(gameTime);
+							gameContext.InputManager[GameState.Quit].Update(gameTime);
+							gameContext.ObjectManagers[GameState.Quit].Update(gameTime);
 						}
 						break;
 
-                    case GameState.DoGameExit:
+                    case GameState.UnStable:
                         if (fadeByte < 255)
                         {
                             fadeByte++;
@@ -359,9 +359,9 @@ namespace Codex
 				{
 				    if (Gamer.SignedInGamers.Count == 0)
 					{
-						if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.Splash)
+						if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.SplashStart)
 						{
-							gameContext.Transition.FadeTransition(GameState.Splash);
+							gameContext.Transition.FadeTransition(GameState.SplashStart);
 						}
 						if (!Guide.IsVisible)
 						{
@@ -369,12 +369,12 @@ namespace Codex
 						}
 					}
 
-					if (gameContext.State != GameState.Splash && gameContext.State != GameState.DoGameExit 
+					if (gameContext.State != GameState.SplashStart && gameContext.State != GameState.UnStable 
 					    && !Gamer.SignedInGamers[gameContext.CurrentPlayerIndex].IsSignedInToLive)
 					{
-						if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.Splash)
+						if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.SplashStart)
 						{
-							gameContext.Transition.FadeTransition(GameState.Splash);
+							gameContext.Transition.FadeTransition(GameState.SplashStart);
 						}
 						if (!Guide.IsVisible)
 						{
@@ -386,9 +386,9 @@ namespace Codex
 				{
 					Trace.WriteLine(e.Message);
 					// we got out of main menu, but don't have a gamer signed in.
-					if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.Splash)
+					if (!gameContext.Transition.IsTransitioning && gameContext.State != GameState.SplashStart)
 					{
-						gameContext.Transition.FadeTransition(GameState.Splash);
+						gameContext.Transition.FadeTransition(GameState.SplashStart);
 					}
 					if (!Guide.IsVisible)
 					{
@@ -405,7 +405,7 @@ namespace Codex
 			{
 				Trace.WriteLine(String.Format("It's time to exit gracefully now.  I handled this one: {0}", e.Message));
 
-				gameContext.State = GameState.DoGameExit;
+				gameContext.State = GameState.UnStable;
                 exitTimer = TimeSpan.FromSeconds(15);
 			}
 		}
@@ -415,19 +415,19 @@ namespace Codex
 			gameContext.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			switch (gameContext.State)
 			{
-				case GameState.SalesPitch:
+				case GameState.Quit:
 					if (Guide.IsTrialMode)
-						gameContext.ObjectManagers[GameState.SalesPitch].Draw(gameTime);
+						gameContext.ObjectManagers[GameState.Quit].Draw(gameTime);
 					break;
 
-				case GameState.LevelPaused:
-				case GameState.PlayLevel:
-				case GameState.PuzzleLevelFailed:
-				case GameState.GoldLevelFailed:
+				case GameState.NewGame:
+				case GameState.Play:
+				case GameState.Retry:
+				case GameState.GoldRetry:
 				case GameState.Pause:
-					gameContext.ObjectManagers[GameState.PlayLevel].Draw(gameTime);
-					gameContext.ObjectManagers[GameState.PuzzleLevelFailed].Draw(gameTime);
-					gameContext.ObjectManagers[GameState.GoldLevelFailed].Draw(gameTime);
+					gameContext.ObjectManagers[GameState.Play].Draw(gameTime);
+					gameContext.ObjectManagers[GameState.Retry].Draw(gameTime);
+					gameContext.ObjectManagers[GameState.GoldRetry].Draw(gameTime);
 					gameContext.ObjectManagers[GameState.Pause].Draw(gameTime);
 					break;
 
@@ -437,7 +437,7 @@ namespace Codex
                     break;
                 
 				default:
-                    if (gameContext.State == GameState.DoGameExit)
+                    if (gameContext.State == GameState.UnStable)
                     {
                         gameContext.Game.GraphicsDevice.Clear(Color.Black);
                         Color text;
@@ -475,7 +475,7 @@ namespace Codex
 
 			if (!GamePad.GetState(gameContext.CurrentPlayerIndex).IsConnected)
 			{
-				if (gameContext.State != GameState.Splash)
+				if (gameContext.State != GameState.SplashStart)
 				{
 					if (gameTime.TotalGameTime.Seconds % 2 == 1)
 					{

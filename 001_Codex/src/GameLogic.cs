@@ -83,7 +83,7 @@ namespace Codex
 				if (null != OnStageComplete) {
 					OnStageComplete (this, new LevelEventArgs (currentPlayer.CurrentLevel));
 				}
-				gameContext.Transition.FadeTransition (GameState.StageIntro);
+				gameContext.Transition.FadeTransition (GameState.StageComplete);
 			}
 			GameUtil.SetPresence (GamerPresenceMode.Level, level);
 
@@ -156,22 +156,22 @@ namespace Codex
 
 		private void ControllerDisconnected(object sender, InputEventArgs eventArgs)
 		{
-			gameContext.State = GameState.NewGamePause;
+			gameContext.State = GameState.Pause;
 		}
 
 		public override void LoadContent()
 		{
 			base.LoadContent();
-			gameContext.InputManager[GameState.Playing].OnStart += new EventHandler<InputEventArgs>(Pause);
-			gameContext.InputManager[GameState.Playing].OnCancel += new EventHandler<InputEventArgs>(RestartLevel);
-			gameContext.InputManager[GameState.Playing].OnMoveDown += new EventHandler<InputEventArgs>(StartFlow);
-			gameContext.InputManager[GameState.Playing].OnMoveLeft += new EventHandler<InputEventArgs>(StartFlow);
-			gameContext.InputManager[GameState.Playing].OnMoveRight += new EventHandler<InputEventArgs>(StartFlow);
-			gameContext.InputManager[GameState.Playing].OnMoveUp += new EventHandler<InputEventArgs>(StartFlow);
-			gameContext.InputManager[GameState.Playing].OnIdleThumbSticks += new EventHandler<InputEventArgs>(IncrementFlowCounter);
-			gameContext.InputManager[GameState.Playing].OnIdleKeyboard += new EventHandler<InputEventArgs>(IncrementFlowCounter);
-			gameContext.InputManager[GameState.Playing].ActiveControllerDisconnected += new EventHandler<InputEventArgs>(ControllerDisconnected);
-			gameContext.InputManager[GameState.Playing].OnGuideShow += new EventHandler<InputEventArgs>(Pause);
+			gameContext.InputManager[GameState.Play].OnStart += new EventHandler<InputEventArgs>(Pause);
+			gameContext.InputManager[GameState.Play].OnCancel += new EventHandler<InputEventArgs>(RestartLevel);
+			gameContext.InputManager[GameState.Play].OnMoveDown += new EventHandler<InputEventArgs>(StartFlow);
+			gameContext.InputManager[GameState.Play].OnMoveLeft += new EventHandler<InputEventArgs>(StartFlow);
+			gameContext.InputManager[GameState.Play].OnMoveRight += new EventHandler<InputEventArgs>(StartFlow);
+			gameContext.InputManager[GameState.Play].OnMoveUp += new EventHandler<InputEventArgs>(StartFlow);
+			gameContext.InputManager[GameState.Play].OnIdleThumbSticks += new EventHandler<InputEventArgs>(IncrementFlowCounter);
+			gameContext.InputManager[GameState.Play].OnIdleKeyboard += new EventHandler<InputEventArgs>(IncrementFlowCounter);
+			gameContext.InputManager[GameState.Play].ActiveControllerDisconnected += new EventHandler<InputEventArgs>(ControllerDisconnected);
+			gameContext.InputManager[GameState.Play].OnGuideShow += new EventHandler<InputEventArgs>(Pause);
 
 			scoreSound = gameContext.Game.Content.Load<SoundEffect>("Audio\\cash-register-01");
 			negativeBeep = gameContext.Game.Content.Load<SoundEffect>("Audio\\negativebeep");
@@ -236,7 +236,7 @@ namespace Codex
 
 		public virtual void Pause(object sender, InputEventArgs eventArgs)
 		{
-			gameContext.State = GameState.NewGamePause;
+			gameContext.State = GameState.Pause;
 		}
 
 		public virtual void StartFlow(object sender, InputEventArgs eventArgs)
@@ -305,14 +305,14 @@ namespace Codex
 			if (currentPlayer.CurrentPuzzle < gameContext.Levels.Count) {
 				if (Guide.IsTrialMode && currentPlayer.CurrentPuzzle >= 5) {
 					gameContext.MusicManager.Next();
-					gameContext.Transition.FadeTransition(GameState.TrialPause);
+					gameContext.Transition.FadeTransition(GameState.Quit);
 					currentGamePlayState = GamePlayState.FinishedGame;
 					return;
 				} else {
 					currentPlayer.CurrentPuzzle++;
 				}
 			} else {
-				gameContext.Transition.FadeTransition(GameState.NewGameCompletePause);
+				gameContext.Transition.FadeTransition(GameState.Credits);
 				if (GameUtil.IsPlayerSignedIn(gameContext.CurrentPlayerIndex)) {
 					currentPlayer.CurrentPlayerHighscore.Gamer = GameUtil.GetNameFromPlayerIndex(gameContext.CurrentPlayerIndex);
 					currentPlayer.CurrentPlayerHighscore.Message = string.Format("Stage: {0}, Level: {1}", currentPlayer.CurrentLevel.Stage, currentPlayer.CurrentLevel.Name);
@@ -343,7 +343,7 @@ namespace Codex
 		{
 			base.Update(gameTime);
 			if(gameContext.State == GameState.NewGame){
-				gameContext.State = GameState.Playing;
+				gameContext.State = GameState.Play;
 				currentGamePlayState = GamePlayState.LevelBeginStarted;
 				currentPlayer.CurrentLevel = null;
 				currentPlayer.CurrentPlayerHighscore = new Highscore();
@@ -381,9 +381,9 @@ namespace Codex
 					if (movesLeft == 0) {
 						negativeBeep.Play();
 						RestartLevel(null, null);
-						gameContext.State = GameState.NewLevelPause;
+						gameContext.State = GameState.Retry;
 					}else if(currentPlayer.IsTryingForGold && currentPlayer.MoveCounter > currentPlayer.CurrentLevel.BestMoves){
-						gameContext.State = GameState.GoldLevelFailed;
+						gameContext.State = GameState.GoldRetry;
 					}else if(currentPlayer.CurrentLevel.BestMoves == currentPlayer.MoveCounter && !slamSoundPlayed){
 						slamSoundPlayed = true;
 						slamSound.Play();

@@ -29,7 +29,7 @@ namespace Codex
 		{
 			this.position = position;
 			currentPlayer = player;
-			gameState = GameState.GoldLevelFailed;
+			gameState = GameState.GoldRetry;
 		}
 
 		#endregion
@@ -57,7 +57,7 @@ namespace Codex
 		public void GoldRetryActionRetry(int data)
 		{
 			currentPlayer.ResetLevelRequested = true;
-			gameContext.State = GameState.Gameplay;
+			gameContext.State = GameState.Play;
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Codex
 		public void GoldRetryActionContinue(int data)
 		{
 			currentPlayer.IsTryingForGold = false;
-			gameContext.State = GameState.Gameplay;
+			gameContext.State = GameState.Play;
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace Codex
 		/// </summary>
 		public override void Draw(GameTime gameTime)
 		{
-			if (gameContext.State == GameState.GoldLevelFailed)
+			if (gameContext.State == GameState.GoldRetry)
 			{
 				base.Draw(gameTime);
 			}

@@ -107,7 +107,7 @@ namespace Codex
 		/// </summary>
 		public void MainMenuActionExit(int data)
 		{
-			gameContext.Transition.FadeTransition(GameState.SalesPitch);
+			gameContext.Transition.FadeTransition(GameState.Quit);
 		}
 
 		#endregion

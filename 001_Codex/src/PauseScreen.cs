@@ -70,7 +70,7 @@ namespace Codex
 
             alpha = 0;
 
-            fadeOutState = GameState.Gameplay;
+            fadeOutState = GameState.Play;
 
             setVol = true;
 
@@ -170,7 +170,7 @@ namespace Codex
 
             fadeIn = false;
 
-            fadeOutState = GameState.Gameplay;
+            fadeOutState = GameState.Play;
 
         }
 
@@ -182,7 +182,7 @@ namespace Codex
 
             fadeIn = false;
 
-            fadeOutState = GameState.Gameplay;
+            fadeOutState = GameState.Play;
 
         }
 

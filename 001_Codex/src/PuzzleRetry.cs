@@ -22,7 +22,7 @@ namespace Codex
 			: base(context)
 		{
 			this.position = position;
-			gameState = GameState.PuzzleLevelFailed;
+			gameState = GameState.Retry;
 		}
 
 		#endregion
@@ -49,7 +49,7 @@ namespace Codex
 		/// </summary>
 		public void RetryActionRetry(int data)
 		{
-			gameContext.State = GameState.Gameplay;
+			gameContext.State = GameState.Play;
 		}
 
 		/// <summary>
@@ -65,7 +65,7 @@ namespace Codex
 		/// </summary>
 		public override void Draw(GameTime gameTime)
 		{
-			if (gameContext.State == GameState.PuzzleLevelFailed)
+			if (gameContext.State == GameState.Retry)
 			{
 				base.Draw(gameTime);
 			}

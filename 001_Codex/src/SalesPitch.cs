@@ -22,8 +22,8 @@ namespace Codex
 
         public override void LoadContent()
         {
-            gameContext.InputManager[GameState.SalesPitch].OnCancel += ExitGame;
-            gameContext.InputManager[GameState.SalesPitch].OnSelect += UnlockGame;
+            gameContext.InputManager[GameState.Quit].OnCancel += ExitGame;
+            gameContext.InputManager[GameState.Quit].OnSelect += UnlockGame;
 
             base.LoadContent();
             LoadTexturedObjectList();

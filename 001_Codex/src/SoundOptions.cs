@@ -275,13 +275,13 @@ namespace Codex
 			soundPullChain = gameContext.Game.Content.Load<SoundEffect>("Audio\\MenuMoveSound");
 
 			// Back up one level.
-			gameContext.InputManager[GameState.OptionMenu].BackOffDelay = 0;
-			gameContext.InputManager[GameState.OptionMenu].OnCancel += new EventHandler<InputEventArgs>(this.Cancel);
-			gameContext.InputManager[GameState.OptionMenu].OnMoveDown += new EventHandler<InputEventArgs>(this.ResetSlider);
-			gameContext.InputManager[GameState.OptionMenu].OnMoveUp += new EventHandler<InputEventArgs>(this.ResetSlider);
-			gameContext.InputManager[GameState.OptionMenu].OnMoveLeft += new EventHandler<InputEventArgs>(this.UpdateSliderPositionDecrement);
-			gameContext.InputManager[GameState.OptionMenu].OnMoveRight += new EventHandler<InputEventArgs>(this.UpdateSliderPositionIncrement);
-			gameContext.InputManager[GameState.OptionMenu].OnIdleThumbSticks += new EventHandler<InputEventArgs>(this.StopSliderGear);
+			gameContext.InputManager[GameState.Options].BackOffDelay = 0;
+			gameContext.InputManager[GameState.Options].OnCancel += new EventHandler<InputEventArgs>(this.Cancel);
+			gameContext.InputManager[GameState.Options].OnMoveDown += new EventHandler<InputEventArgs>(this.ResetSlider);
+			gameContext.InputManager[GameState.Options].OnMoveUp += new EventHandler<InputEventArgs>(this.ResetSlider);
+			gameContext.InputManager[GameState.Options].OnMoveLeft += new EventHandler<InputEventArgs>(this.UpdateSliderPositionDecrement);
+			gameContext.InputManager[GameState.Options].OnMoveRight += new EventHandler<InputEventArgs>(this.UpdateSliderPositionIncrement);
+			gameContext.InputManager[GameState.Options].OnIdleThumbSticks += new EventHandler<InputEventArgs>(this.StopSliderGear);
 
 			LoadTexturedObjectList();
 		}

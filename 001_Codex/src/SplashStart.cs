@@ -41,9 +41,9 @@ namespace Codex
 			base.LoadContent();
 			LoadTextureItems(new string[] { @"Images\SPLASH_SCREEN" }, new Vector2[] { position }, scale.X);
 
-			gameContext.InputManager[GameState.Splash].BackOffDelay = 0;
-			gameContext.InputManager[GameState.Splash].OnStart += Start;
-			gameContext.InputManager[GameState.Splash].OnSelect += Start;
+			gameContext.InputManager[GameState.SplashStart].BackOffDelay = 0;
+			gameContext.InputManager[GameState.SplashStart].OnStart += Start;
+			gameContext.InputManager[GameState.SplashStart].OnSelect += Start;
 
 			pressStartPosition = new Vector2(640, 600) - gameContext.Fonts["AvQest30"].MeasureString(PressStartText) / 2;
 		}

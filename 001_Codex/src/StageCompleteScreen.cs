@@ -42,8 +42,8 @@ namespace Codex
 			base.LoadContent();
 			LoadTextureItems(new string[] { @"Images\STAGE_COMPLETE_BG" }, new Vector2[] { position }, scale.X);
 
-			gameContext.InputManager[GameState.LevelComplete].OnSelect += Continue;
-			gameContext.InputManager[GameState.LevelComplete].OnStart += Continue;
+			gameContext.InputManager[GameState.StageComplete].OnSelect += Continue;
+			gameContext.InputManager[GameState.StageComplete].OnStart += Continue;
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Codex
 		/// <param name="eventArgs">The <see cref="Core.Engine.InputEventArgs"/> instance containing the event data.</param>
 		public void Continue(object sender, InputEventArgs eventArgs)
 		{
-			gameContext.Transition.FadeTransition(GameState.Gameplay);
+			gameContext.Transition.FadeTransition(GameState.Play);
 		}
 
 		/// <summary>

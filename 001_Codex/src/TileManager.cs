@@ -86,10 +86,10 @@ namespace Codex
 			haloTexture = gameContext.Game.Content.Load<Texture2D>(@"Images\Tile_Halo");
 			negativeBeep = gameContext.Game.Content.Load<SoundEffect>(@"Audio\negativebeep");
 
-			gameContext.InputManager[GameState.PlayLevel].OnMoveUp += MoveUp;
-			gameContext.InputManager[GameState.PlayLevel].OnMoveDown += MoveDown;
-			gameContext.InputManager[GameState.PlayLevel].OnMoveLeft += MoveLeft;
-			gameContext.InputManager[GameState.PlayLevel].OnMoveRight += MoveRight;
+			gameContext.InputManager[GameState.Play].OnMoveUp += MoveUp;
+			gameContext.InputManager[GameState.Play].OnMoveDown += MoveDown;
+			gameContext.InputManager[GameState.Play].OnMoveLeft += MoveLeft;
+			gameContext.InputManager[GameState.Play].OnMoveRight += MoveRight;
 		}
 
 		public override void Update(GameTime gameTime)

@@ -677,14 +677,14 @@ namespace Core.Engine
                     //Y = Pause
                     if (inputArgs.GamePadState.Buttons.Y ==
                         ButtonState.Pressed &&
-                        this.gameContext.State == GameState.Playing)
+                        this.gameContext.State == GameState.Play)
                     {
                         currentPlayer.LastInput = gameTime.TotalGameTime;
 
-                        if (this.gameContext.State != GameState.Paused)
+                        if (this.gameContext.State != GameState.Pause)
                         {
 
-                            this.gameContext.State = GameState.Paused;
+                            this.gameContext.State = GameState.Pause;
                         }
 
                     }

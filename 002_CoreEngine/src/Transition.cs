@@ -71,7 +71,7 @@ namespace Core.Engine
             {
                 alpha = 1;
                 direction = -1;
-                if (gameContext.State != GameState.DoGameExit)
+                if (gameContext.State != GameState.UnStable)
                 {
                     gameContext.State = TransitionInProgress;
                 }

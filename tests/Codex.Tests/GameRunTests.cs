@@ -202,7 +202,7 @@ namespace Codex.Tests
                     return new string[0];
                 }
                 starts = 0;
-                context.InputManager[GameState.Splash].OnStart += (sender, e) => starts++;
+                context.InputManager[GameState.SplashStart].OnStart += (sender, e) => starts++;
                 return Menu;
             });
 
@@ -353,7 +353,7 @@ namespace Codex.Tests
         public void TheTrialEndsWithTheSalesPitchAfterFivePuzzles()
         {
             string output = Run(Steps("Space", "", "", "Right", "", "Space"),
-                Solver((context, player) => context.State == GameState.SalesPitch && !context.Transition.IsTransitioning, "Space", "", "Escape", "", ""));
+                Solver((context, player) => context.State == GameState.Quit && !context.Transition.IsTransitioning, "Space", "", "Escape", "", ""));
 
             output = After(output, "\"Stage 1\"");
             Assert.DoesNotContain("\"Stage 2\"", output);

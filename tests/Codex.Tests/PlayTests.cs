@@ -27,7 +27,7 @@ namespace Codex.Tests
             Game game = new Game();
             game.Content.RootDirectory = "Content";
             GameContext context = new GameContext(game);
-            context.InputManager[GameState.PlayLevel] = new InputManager(context, new PlayerContext());
+            context.InputManager[GameState.Play] = new InputManager(context, new PlayerContext());
             TileManager manager = new TileManager(context, new Vector2(640, 360), 6, 6);
             manager.LoadContent();
             LevelEventArgs args = new LevelEventArgs(level);

@@ -45,33 +45,33 @@ namespace Codex.Tests
         public void RetryScreensGoBackToThePuzzleOrToTheMainMenu()
         {
             PlayerContext player = new PlayerContext();
-            GameContext context = NewContext(player, GameState.PuzzleLevelFailed, GameState.GoldLevelFailed);
+            GameContext context = NewContext(player, GameState.Retry, GameState.GoldRetry);
             PuzzleRetry puzzleRetry = new PuzzleRetry(new Vector2(665, 360), context, player);
             GoldRetry goldRetry = new GoldRetry(new Vector2(665, 360), context, player);
             puzzleRetry.LoadContent();
             goldRetry.LoadContent();
 
-            context.State = GameState.PuzzleLevelFailed;
+            context.State = GameState.Retry;
             puzzleRetry.GetMenuItemByName(@"Images\RM_Retry_Static").SelectAction(0);
-            Assert.Equal(GameState.Gameplay, context.State);
+            Assert.Equal(GameState.Play, context.State);
             Assert.False(player.ResetLevelRequested);
 
-            context.State = GameState.PuzzleLevelFailed;
+            context.State = GameState.Retry;
             puzzleRetry.GetMenuItemByName(@"Images\RM_MainMenu_Static").SelectAction(0);
             Assert.Equal(GameState.MainMenu, context.Transition.TransitionInProgress);
-            Assert.Equal(GameState.PuzzleLevelFailed, context.State);
+            Assert.Equal(GameState.Retry, context.State);
 
             player.IsTryingForGold = true;
-            context.State = GameState.GoldLevelFailed;
+            context.State = GameState.GoldRetry;
             goldRetry.GetMenuItemByName(@"Images\GR_RetryGold_Static").SelectAction(0);
-            Assert.Equal(GameState.Gameplay, context.State);
+            Assert.Equal(GameState.Play, context.State);
             Assert.True(player.ResetLevelRequested);
             Assert.True(player.IsTryingForGold);
 
             player.ResetLevelRequested = false;
-            context.State = GameState.GoldLevelFailed;
+            context.State = GameState.GoldRetry;
             goldRetry.GetMenuItemByName(@"Images\GR_Continue_Static").SelectAction(0);
-            Assert.Equal(GameState.Gameplay, context.State);
+            Assert.Equal(GameState.Play, context.State);
             Assert.False(player.ResetLevelRequested);
             Assert.False(player.IsTryingForGold);
         }

@@ -18,27 +18,6 @@ namespace Core.Types
         Quit = 13,
         NoOp = 14,
         Credits = 15,
-        UnStable,
-
-        // The same states under the names that the game's files use.
-        Splash = SplashStart,
-        LogIn = SplashStart,
-        OptionMenu = Options,
-        LevelPaused = NewGame,
-        PlayLevel = Play,
-        Playing = Play,
-        Gameplay = Play,
-        PuzzleLevelFailed = Retry,
-        NewLevelPause = Retry,
-        GoldLevelFailed = GoldRetry,
-        LevelComplete = StageComplete,
-        StageIntro = StageComplete,
-        Paused = Pause,
-        NewGamePause = Pause,
-        SalesPitch = Quit,
-        TrialPause = Quit,
-        GlobalState = NoOp,
-        NewGameCompletePause = Credits,
-        DoGameExit = UnStable
+        UnStable
     }
 }
