@@ -286,7 +286,7 @@ namespace Codex
 			score += (int)(currentPlayer.CurrentLevel.FinishLayout.Count * 100 * flowRatio);
 			score += (int)(movesLeft * 200 * currentPlayer.CurrentLevel.Stage * flowRatio);
 			score += (int)(currentPlayer.CurrentLevel.LockedTiles.Count * 200 * flowRatio);
-			currentPlayer.CurrentPlayerHighscore.Score += (long)score;
+			currentPlayer.CurrentPlayerHighscore.Score += score;
 			currentPlayer.CurrentPlayerHighscore.PuzzleScore [currentPlayer.CurrentLevel.Level - 1] = score;
 			currentPlayer.CurrentPlayerHighscore.BestMoves [currentPlayer.CurrentLevel.Level - 1] = currentPlayer.MoveCounter;
 			currentPlayer.CurrentPlayerHighscore.StageScores [currentPlayer.CurrentLevel.Stage - 1] += score;

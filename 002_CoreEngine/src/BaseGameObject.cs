@@ -418,9 +418,7 @@ namespace Core.Engine
         {
             try
             {
-                MediaState state = MediaPlayer.State;
-
-                if(state == MediaState.Playing)
+                if(MediaPlayer.State == MediaState.Playing)
                     MediaPlayer.Stop();
                 else
                     this.gameContext.MusicManager.Play();

@@ -102,7 +102,7 @@ namespace Core.Engine
         {
             base.Initialize();
 
-            if ((GamerServicesComponent)Find(Game.Components, FilterGamerServicesComponent) == null)
+            if (Find(Game.Components, FilterGamerServicesComponent) == null)
             {
                 throw new System.InvalidOperationException("You must add the GamerServicesComponent to your component collection.");
             }
