@@ -106,13 +106,13 @@ namespace Core.Types
                 wr.Write(Message);
 
                 // Send these guys across the wire, too
-                for (int i = 0; i < 12; i++)
+                for (int i = 0; i < StageScores.Length; i++)
                     wr.Write(StageScores[i]);
 
-                for (int i = 0; i < 60; i++)
+                for (int i = 0; i < BestMoves.Length; i++)
                     wr.Write(BestMoves[i]);
 
-                for (int i = 0; i < 60; i++)
+                for (int i = 0; i < PuzzleScore.Length; i++)
                     wr.Write(PuzzleScore[i]);
 
                 return true;
@@ -133,13 +133,13 @@ namespace Core.Types
                 Score = rd.ReadInt64();
                 Message = rd.ReadString();
 
-                for (int i = 0; i < 12; i++)
+                for (int i = 0; i < StageScores.Length; i++)
                     StageScores[i] = rd.ReadInt32();
 
-                for (int i = 0; i < 60; i++)
+                for (int i = 0; i < BestMoves.Length; i++)
                     BestMoves[i] = rd.ReadInt32();
 
-                for (int i = 0; i < 60; i++)
+                for (int i = 0; i < PuzzleScore.Length; i++)
                     PuzzleScore[i] = rd.ReadInt32();
 
                 return true;

@@ -11,7 +11,7 @@ namespace Core.Types
             this.LastInput = TimeSpan.FromMilliseconds(0);
             this.IdleTime = TimeSpan.FromMilliseconds(0);
             this.LastIdleTime = TimeSpan.FromMilliseconds(0);
-            this.CurrentLevelHighscores = new Highscore[500];
+            this.CurrentLevelHighscores = new Highscore[LeaderboardContext<Highscore>.MaxAggregateCount];
             this.CurrentPlayerHighscore = new Highscore();
             this.Trophies = new Dictionary<int, int>();
             this.PersonalBest = new Dictionary<int, int>();
