@@ -13,7 +13,7 @@ using Xunit;
 namespace Codex.Tests
 {
     /// <summary>
-    /// The game's jobs, each run as Program runs it: CodexGame with the steps as its standard input,
+    /// The game's features, each run as Program runs it: CodexGame with the steps as its standard input,
     /// in a working folder of its own, read from what it prints.
     /// </summary>
     public class GameRunTests : IDisposable
